@@ -109,6 +109,8 @@ namespace WindowsSystemPower
         ref TokPriv1Luid newst, int len, IntPtr prev, IntPtr relen);
         [DllImport("kernel32.dll", ExactSpelling = true)]
         internal static extern IntPtr GetCurrentProcess();
+        [DllImport("kernel32.dll", SetLastError = true)]
+        internal static extern bool CloseHandle(IntPtr handle);
         [DllImport("advapi32.dll", ExactSpelling = true, SetLastError = true)]
         internal static extern bool OpenProcessToken(IntPtr h, int acc, ref IntPtr
         phtok);
@@ -138,6 +140,7 @@ namespace WindowsSystemPower
             retVal = LookupPrivilegeValue(null, SE_SHUTDOWN_NAME, ref tp.Luid);
 
             retVal = AdjustTokenPrivileges(htok, false, ref tp, 0, IntPtr.Zero, IntPtr.Zero);
+            CloseHandle(htok);
         }
 
         #endregion
@@ -148,17 +151,17 @@ namespace WindowsSystemPower
         public static void Shutdown(bool isForced)
         {
             AdjustPrivileges();
-            var isLoggedOf = ExitWindowsEx((uint)(ExitWindows.ShutDown), (uint)ShutdownReason.FlagPlanned);
+            var isLoggedOf = ExitWindowsEx((uint)(ExitWindows.ShutDown | (isForced ? ExitWindows.Force : 0)), (uint)ShutdownReason.FlagPlanned);
         }
         public static void ShutdownHybrid(bool isForced)
         {
             AdjustPrivileges();
-            var isLoggedOf = ExitWindowsEx((uint)(ExitWindows.ShutDown | ExitWindows.Hybrid), (uint)ShutdownReason.FlagPlanned);
+            var isLoggedOf = ExitWindowsEx((uint)(ExitWindows.ShutDown | ExitWindows.Hybrid | (isForced ? ExitWindows.Force : 0)), (uint)ShutdownReason.FlagPlanned);
         }
         public static void Restart(bool isForced)
         {
             AdjustPrivileges();
-            var isLoggedOf = ExitWindowsEx((uint)(ExitWindows.Reboot), (uint)ShutdownReason.FlagPlanned);
+            var isLoggedOf = ExitWindowsEx((uint)(ExitWindows.Reboot | (isForced ? ExitWindows.Force : 0)), (uint)ShutdownReason.FlagPlanned);
         }
         /// <summary>
         /// logs off the current user
@@ -166,7 +169,7 @@ namespace WindowsSystemPower
         public static void SignOff(bool isForced)
         {
             AdjustPrivileges();
-            var isLoggedOf = ExitWindowsEx((uint)(ExitWindows.LogOff), (uint)ShutdownReason.FlagPlanned);
+            var isLoggedOf = ExitWindowsEx((uint)(ExitWindows.LogOff | (isForced ? ExitWindows.Force : 0)), (uint)ShutdownReason.FlagPlanned);
         }
         /// <summary>
         /// locks the workstation using the lockworkstation function
