@@ -72,13 +72,13 @@ namespace EasyUpdater.Tests
         public void StartChecksAgainUntilStop()
         {
             served = "version=1.0.0.0\n";
-            update_check.Interval = 200;
+            update_check.Interval = 1000;
             update_check.Start();
 
             Assert.True(PumpUntil(() => Checks() >= 2));
             update_check.Stop();
             int checks = Checks();
-            PumpUntil(() => false, 1000);
+            PumpUntil(() => false, 2000);
             Assert.Equal(checks, Checks());
         }
 
