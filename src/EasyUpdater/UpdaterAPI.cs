@@ -187,8 +187,3 @@ namespace EasyUpdater
 
     public delegate void NewUpdateHandler(object sender, Dictionary<string, string> details);
 }
-
-class NameLookup
-{
-    internal static System.Collections.Generic.Dictionary<string, int> entries;
-}
