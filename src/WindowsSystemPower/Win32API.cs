@@ -95,7 +95,7 @@ namespace WindowsSystemPower
         /// </returns>
         [DllImport("Powrprof.dll", CharSet = CharSet.Auto, ExactSpelling = true)]
         private static extern bool SetSuspendState(
-           bool hiberate,
+           bool hibernate,
            bool forceCritical,
            bool disableWakeEvent);
         /// <summary>
@@ -128,18 +128,16 @@ namespace WindowsSystemPower
         #region Win32 Internal Methods
         static void AdjustPrivileges()
         {
-
-            bool retVal;
             TokPriv1Luid tp;
             IntPtr hproc = GetCurrentProcess();
             IntPtr htok = IntPtr.Zero;
-            retVal = OpenProcessToken(hproc, TOKEN_ADJUST_PRIVILEGES | TOKEN_QUERY, ref htok);
+            OpenProcessToken(hproc, TOKEN_ADJUST_PRIVILEGES | TOKEN_QUERY, ref htok);
             tp.Count = 1;
             tp.Luid = 0;
             tp.Attr = SE_PRIVILEGE_ENABLED;
-            retVal = LookupPrivilegeValue(null, SE_SHUTDOWN_NAME, ref tp.Luid);
+            LookupPrivilegeValue(null, SE_SHUTDOWN_NAME, ref tp.Luid);
 
-            retVal = AdjustTokenPrivileges(htok, false, ref tp, 0, IntPtr.Zero, IntPtr.Zero);
+            AdjustTokenPrivileges(htok, false, ref tp, 0, IntPtr.Zero, IntPtr.Zero);
             CloseHandle(htok);
         }
 
@@ -151,17 +149,17 @@ namespace WindowsSystemPower
         public static void Shutdown(bool isForced)
         {
             AdjustPrivileges();
-            var isLoggedOf = ExitWindowsEx((uint)(ExitWindows.ShutDown | (isForced ? ExitWindows.Force : 0)), (uint)ShutdownReason.FlagPlanned);
+            ExitWindowsEx((uint)(ExitWindows.ShutDown | (isForced ? ExitWindows.Force : 0)), (uint)ShutdownReason.FlagPlanned);
         }
         public static void ShutdownHybrid(bool isForced)
         {
             AdjustPrivileges();
-            var isLoggedOf = ExitWindowsEx((uint)(ExitWindows.ShutDown | ExitWindows.Hybrid | (isForced ? ExitWindows.Force : 0)), (uint)ShutdownReason.FlagPlanned);
+            ExitWindowsEx((uint)(ExitWindows.ShutDown | ExitWindows.Hybrid | (isForced ? ExitWindows.Force : 0)), (uint)ShutdownReason.FlagPlanned);
         }
         public static void Restart(bool isForced)
         {
             AdjustPrivileges();
-            var isLoggedOf = ExitWindowsEx((uint)(ExitWindows.Reboot | (isForced ? ExitWindows.Force : 0)), (uint)ShutdownReason.FlagPlanned);
+            ExitWindowsEx((uint)(ExitWindows.Reboot | (isForced ? ExitWindows.Force : 0)), (uint)ShutdownReason.FlagPlanned);
         }
         /// <summary>
         /// logs off the current user
@@ -169,7 +167,7 @@ namespace WindowsSystemPower
         public static void SignOff(bool isForced)
         {
             AdjustPrivileges();
-            var isLoggedOf = ExitWindowsEx((uint)(ExitWindows.LogOff | (isForced ? ExitWindows.Force : 0)), (uint)ShutdownReason.FlagPlanned);
+            ExitWindowsEx((uint)(ExitWindows.LogOff | (isForced ? ExitWindows.Force : 0)), (uint)ShutdownReason.FlagPlanned);
         }
         /// <summary>
         /// locks the workstation using the lockworkstation function
